@@ -1,0 +1,43 @@
+using Godot;
+using System.Linq;
+using System.Collections.Generic;
+
+public partial class AvatarPageSelectController : HFlowContainer
+{
+	public override void _Ready()
+	{
+		// Sized by all children, not only labels. While it stays empty, sorting skips the slide.
+		lastPositions = new Vector2[GetChildren().Count];
+	}
+
+	Vector2[] lastPositions = new Vector2[0];
+
+	public override void _Notification(int sortChildNotification)
+	{
+		if (sortChildNotification == NotificationSortChildren)
+		{
+			List<Label> childrenLabels = GetChildren().ToList().OfType<Label>().ToList();
+			if (childrenLabels != null && lastPositions.Length != 0)
+			{
+				Vector2[] pos = new Vector2[childrenLabels.Count];
+				for(int i = 0; i < childrenLabels.Count; i++)
+				{
+					var child = childrenLabels[i];
+					var lastPosition = child.Position;
+					pos[i] = lastPosition;
+					// Positions from the previous sort are replayed and then tweened back to the
+					// new x. The first label always takes its new position. lastPositions is
+					// indexed by label order, so this assumes the label count has not grown since
+					// the last sort.
+					var newPosition = i > 0 ? lastPositions[i] : lastPosition;
+					child.Position = newPosition;
+					if(lastPosition != newPosition){
+						var tween = GetTree().CreateTween();
+						tween.TweenProperty(child, "position:x", lastPosition.X, 0.005f);
+					}
+				}
+				lastPositions = pos;
+			}
+		}
+    } 
+}

@@ -1,0 +1,29 @@
+using Godot;
+
+namespace HHH {
+  public partial class DemoMenu : Control, IMenu {
+    UI ui;
+
+    public DemoMenu() {
+      ui = Program.Inject<UI>();
+    }
+
+    public void OnPress_StartDemo() {
+      // Null-conditional because Inject may return null here.
+      ui?.CloseMenu();
+
+      // Absolute path; needs a World node under /root/Root.
+      this.GetNode<WorldGeneratorController>("/root/Root/World").CreateAvatar();
+    }
+
+    public void Open() {
+      this.Visible = true;
+      this.GetNode<AudioStreamPlayer>("MenuMusic").Play();
+    }
+
+    public void Close() {
+      this.Visible = false;
+      this.GetNode<AudioStreamPlayer>("MenuMusic").Stop();
+    }
+  }
+}
