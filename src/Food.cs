@@ -16,7 +16,13 @@ public partial class Food : Resource, IFood
 	public PixelEventHandler OnPlaceInWorld { get; set; }
 	public List<Interaction> Interactions { get; set; }
 	[Export] public float Nutrition { get; set; } = 5f;
-	public Inventory Container { get; set; } = null;
+	private Inventory container = null;
+	// Pickup is offered only while the food is not in an inventory.
+	public Inventory Container
+	{
+		get => container;
+		set { container = value; Interactions[0].Condition = value == null; }
+	}
 		
 	/// <summary>
 	/// Every instance builds its own interaction list, and each closure captures this particular

@@ -123,7 +123,7 @@ public partial class InventoryPageController : Control, HHH.IAvatarMenuPage
                             var newFoodThing = newFoodThingScene.Instantiate<Sprite2D>();
                             newFoodThing.GlobalPosition = pos; // spawn the thing where the player clicked!
 
-                            AddChild(newFoodThing); // add it to this scene :)
+                            GetNode("/root/Root/World/Things").AddChild(newFoodThing); // add it to the world, where the avatar stands
                         };
                     }
                 }

@@ -25,7 +25,13 @@ public partial class Item : Resource, IItem
     #region Extra Data
 
     // We also track the inventory if we're in a players inventory.
-    public Inventory Container { get; set; } = null;
+    // Pickup is offered only outside an inventory, Drop only inside one.
+    private Inventory container = null;
+    public Inventory Container
+    {
+        get => container;
+        set { container = value; Interactions[0].Condition = value == null; Interactions[1].Condition = value != null; }
+    }
 
     #endregion
 

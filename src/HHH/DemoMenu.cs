@@ -13,10 +13,10 @@ namespace HHH {
       ui?.CloseMenu();
 
       // Absolute path; needs a World node under /root/Root.
-      this.GetNode<WorldGeneratorController>("/root/Root/World").CreateAvatar();
+      this.GetNode<WorldGeneratorController>("/root/Root/World").InitializeWorld();
     }
 
-    public void Open() {
+    public void Open(UIPayload data) {
       this.Visible = true;
       this.GetNode<AudioStreamPlayer>("MenuMusic").Play();
     }

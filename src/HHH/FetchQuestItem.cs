@@ -1,10 +1,15 @@
 using Godot;
+using System.Collections.Generic;
 
 namespace HHH {
-  public partial class FetchQuestItem : Sprite2D, IInteractable
+  public partial class FetchQuestItem : Sprite2D, IInteractable<IThing>, IThing
   {
     private UI ui;
     private TutorialManager tutorial;
+
+    public IThing Data => this;
+    public string DisplayName { get; set; } = "Quest Item";
+    public List<Interaction> Interactions => [.. GetInteractions()];
 
     public override void _Ready()
     {

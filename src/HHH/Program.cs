@@ -99,8 +99,7 @@ namespace HHH
 		{
 			// Order inside AllLayers is ground, then floor, then entity layers.
 			GroundLayers = [soil, ocean];
-			// TreeNode2DChunkLayer is injected but not placed in any array, so it never loads.
-			FloorLayers = [grass, debugFood];
+			FloorLayers = [grass, debugFood, deadTrees];
 			EntityLayers = [tribe];
 			AllLayers = [.. GroundLayers, .. FloorLayers, .. EntityLayers];
 		}

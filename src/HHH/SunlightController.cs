@@ -81,11 +81,13 @@ namespace HHH
           // lerp from the day energy to the night energy over 60 minutes
           Energy = Mathf.Lerp(sunlight.AmbientBrightness, sunlight.DarknessLevel, time.Minute / 60f);
         }
-        // Keeps per-frame updates running until the phase reaches Day or Night.
+        // Keeps per-frame updates running until the phase reaches Day or Night, which then gets its
+        // full level.
         sunIsRisingOrSetting = true;
         if (sunlight.TwilightPhase == TwilightPhase.Day || sunlight.TwilightPhase == TwilightPhase.Night)
         {
           sunIsRisingOrSetting = false;
+          InitSunlightLevel();
         }
       }
     }
