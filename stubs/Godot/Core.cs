@@ -128,7 +128,6 @@ namespace Godot
 		public T As<T>() => value is T t ? t : default;
 
 		public static implicit operator Variant(float from) => new(from);
-		public static implicit operator Variant(double from) => new(from);
 		public static implicit operator Variant(Vector2 from) => new(from);
 		public static implicit operator Variant(GodotObject from) => new(from);
 	}

@@ -19,7 +19,6 @@ namespace Godot
 		public static Vector2 Right => new(1, 0);
 
 		public readonly float Length() => MathF.Sqrt(X * X + Y * Y);
-		public readonly float LengthSquared() => X * X + Y * Y;
 		public readonly Vector2 Normalized() => Length() == 0 ? this : this / Length();
 		public readonly Vector2 Clamp(Vector2 min, Vector2 max) =>
 			new(Mathf.Clamp(X, min.X, max.X), Mathf.Clamp(Y, min.Y, max.Y));
@@ -28,8 +27,6 @@ namespace Godot
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.X - b.X, a.Y - b.Y);
 		public static Vector2 operator -(Vector2 v) => new(-v.X, -v.Y);
 		public static Vector2 operator *(Vector2 v, float s) => new(v.X * s, v.Y * s);
-		public static Vector2 operator *(float s, Vector2 v) => v * s;
-		public static Vector2 operator *(Vector2 a, Vector2 b) => new(a.X * b.X, a.Y * b.Y);
 		public static Vector2 operator /(Vector2 v, float s) => new(v.X / s, v.Y / s);
 		public static bool operator ==(Vector2 a, Vector2 b) => a.Equals(b);
 		public static bool operator !=(Vector2 a, Vector2 b) => !a.Equals(b);
@@ -50,8 +47,6 @@ namespace Godot
 		public static Vector2I Zero => new(0, 0);
 		public static Vector2I One => new(1, 1);
 		public static Vector2I Up => new(0, -1);
-		public static Vector2I Down => new(0, 1);
-		public static Vector2I Left => new(-1, 0);
 		public static Vector2I Right => new(1, 0);
 
 		public readonly int LengthSquared() => X * X + Y * Y;
@@ -65,7 +60,6 @@ namespace Godot
 		public static bool operator ==(Vector2I a, Vector2I b) => a.Equals(b);
 		public static bool operator !=(Vector2I a, Vector2I b) => !a.Equals(b);
 		public static implicit operator Vector2(Vector2I v) => new(v.X, v.Y);
-		public static explicit operator Vector2I(Vector2 v) => new((int)v.X, (int)v.Y);
 
 		public readonly bool Equals(Vector2I other) => X == other.X && Y == other.Y;
 		public override readonly bool Equals(object obj) => obj is Vector2I v && Equals(v);
@@ -108,7 +102,6 @@ namespace Godot
 		public Transform2D(float rotation, Vector2 origin)
 			: this(new(MathF.Cos(rotation), MathF.Sin(rotation)), new(-MathF.Sin(rotation), MathF.Cos(rotation)), origin) { }
 
-		public static Transform2D Identity => new(Vector2.Right, Vector2.Down, Vector2.Zero);
 		public static Transform2D FlipY => new(Vector2.Right, Vector2.Up, Vector2.Zero);
 
 		public readonly float Rotation => MathF.Atan2(X.Y, X.X);
@@ -160,7 +153,6 @@ namespace Godot
 		public readonly bool Equals(Color other) => R == other.R && G == other.G && B == other.B && A == other.A;
 		public override readonly bool Equals(object obj) => obj is Color c && Equals(c);
 		public override readonly int GetHashCode() => HashCode.Combine(R, G, B, A);
-		public override readonly string ToString() => $"({R}, {G}, {B}, {A})";
 	}
 
 	public static class Colors

@@ -442,17 +442,12 @@ namespace Godot
 	/// <summary>Remembers what plays.</summary>
 	public class AnimationPlayer : Node
 	{
-		private float speed = 1f;
-
 		public string CurrentAnimation { get; set; } = "";
 
 		public void Play(StringName name = null, double customBlend = -1, float customSpeed = 1f, bool fromEnd = false)
 		{
 			CurrentAnimation = name;
-			speed = customSpeed;
 		}
-
-		public float GetPlayingSpeed() => speed;
 	}
 
 	public class AudioStreamPlayer : Node
@@ -467,9 +462,7 @@ namespace Godot
 	{
 		public double WaitTime { get; set; } = 1;
 		public bool Autostart { get; set; }
-		public bool OneShot { get; set; }
-		public double TimeLeft { get; private set; }
-
+		private double timeLeft;
 		private bool running;
 
 		public event Action Timeout { add => AddSignalHandler("timeout", value); remove => RemoveSignalHandler("timeout", value); }
@@ -477,14 +470,14 @@ namespace Godot
 		public void Start(double timeSec = -1)
 		{
 			if (timeSec > 0) WaitTime = timeSec;
-			TimeLeft = WaitTime;
+			timeLeft = WaitTime;
 			running = true;
 		}
 
 		public void Stop()
 		{
 			running = false;
-			TimeLeft = 0;
+			timeLeft = 0;
 		}
 
 		public bool IsStopped() => !running;
@@ -497,10 +490,9 @@ namespace Godot
 		internal void Advance(double delta)
 		{
 			if (!running) return;
-			TimeLeft -= delta;
-			if (TimeLeft > 0) return;
-			if (OneShot) Stop();
-			else TimeLeft += WaitTime;
+			timeLeft -= delta;
+			if (timeLeft > 0) return;
+			timeLeft += WaitTime;
 			EmitSignal("timeout");
 		}
 	}

@@ -53,19 +53,18 @@ namespace Godot
 		public Image GetImage() => image;
 	}
 
-	/// <summary>Pixels of 8-bit channels, three (Rgb8) or four (Rgba8) a pixel.</summary>
+	/// <summary>Pixels of three 8-bit channels (Rgb8).</summary>
 	public class Image : Resource
 	{
 		public enum Format { L8, La8, R8, Rg8, Rgb8, Rgba8 }
 
 		private byte[] data = [];
-		private int width, height, channels = 3;
+		private int width, height;
 
 		public void SetData(int width, int height, bool useMipmaps, Format format, byte[] data)
 		{
 			this.width = width;
 			this.height = height;
-			channels = format == Format.Rgba8 ? 4 : 3;
 			this.data = (byte[])data.Clone();
 		}
 
@@ -74,17 +73,17 @@ namespace Godot
 
 		public Color GetPixel(int x, int y)
 		{
-			int at = (y * width + x) * channels;
-			return new Color(data[at] / 255f, data[at + 1] / 255f, data[at + 2] / 255f, channels == 4 ? data[at + 3] / 255f : 1f);
+			int at = (y * width + x) * 3;
+			return new Color(data[at] / 255f, data[at + 1] / 255f, data[at + 2] / 255f);
 		}
 
 		public Color GetPixelv(Vector2I point) => GetPixel(point.X, point.Y);
 
 		public void SetPixel(int x, int y, Color color)
 		{
-			int at = (y * width + x) * channels;
-			float[] values = [color.R, color.G, color.B, color.A];
-			for (int i = 0; i < channels; i++) data[at + i] = (byte)Math.Round(Mathf.Clamp(values[i], 0, 1) * 255.0);
+			int at = (y * width + x) * 3;
+			float[] channels = [color.R, color.G, color.B];
+			for (int i = 0; i < 3; i++) data[at + i] = (byte)Math.Round(Mathf.Clamp(channels[i], 0, 1) * 255.0);
 		}
 
 		public void SetPixelv(Vector2I point, Color color) => SetPixel(point.X, point.Y, color);
@@ -92,7 +91,7 @@ namespace Godot
 		internal override void CopyInto(Resource copy)
 		{
 			var image = (Image)copy;
-			(image.width, image.height, image.channels, image.data) = (width, height, channels, (byte[])data.Clone());
+			(image.width, image.height, image.data) = (width, height, (byte[])data.Clone());
 		}
 	}
 
@@ -133,7 +132,6 @@ namespace Godot
 		}
 
 		public void SetInstanceTransform2D(int instance, Transform2D transform) => transforms[instance] = transform;
-		public Transform2D GetInstanceTransform2D(int instance) => transforms[instance];
 	}
 
 	public class PackedScene : Resource
@@ -153,11 +151,10 @@ namespace Godot
 	public class FastNoiseLite : Resource
 	{
 		public int Seed { get; set; }
-		public float Frequency { get; set; } = 0.01f;
 
 		public float GetNoise2D(float x, float y)
 		{
-			float sum = 0, amplitude = 1, total = 0, frequency = Frequency;
+			float sum = 0, amplitude = 1, total = 0, frequency = 0.01f;
 			for (int octave = 0; octave < 5; octave++)
 			{
 				sum += amplitude * Smooth(x * frequency, y * frequency, Mix((uint)Seed) + (uint)octave * 0x9E3779B9u);
