@@ -44,14 +44,18 @@ namespace HHH.Tests
 
 		public static Vector2I Chunk(Vector2 position) => Utils.TileToChunk(Utils.PixelToTile(position));
 
+		/// <summary>The buttons an interaction container holds, left once the frame's queued frees are done.</summary>
+		private static Node[] LiveButtons(Game game, string container) =>
+			game.Node<Node>(container).GetChildren().Where(b => !b.IsQueuedForDeletion()).ToArray();
+
+		private static string InteractionName(Node button) => button.GetMeta("Interaction").As<Interaction>().Name;
+
 		/// <summary>The buttons an interaction container holds, by the name of their interaction.</summary>
 		public static string[] Buttons(this Game game, string container) =>
-			game.Node<Node>(container).GetChildren().Where(b => !b.IsQueuedForDeletion())
-				.Select(b => b.GetMeta("Interaction").As<Interaction>().Name).ToArray();
+			LiveButtons(game, container).Select(InteractionName).ToArray();
 
 		/// <summary>Presses the button of the named interaction in a container.</summary>
 		public static string PressInteraction(this Game game, string container, string name) =>
-			game.Run("press " + game.Node<Node>(container).GetChildren()
-				.First(b => !b.IsQueuedForDeletion() && b.GetMeta("Interaction").As<Interaction>().Name == name).GetPath());
+			game.Run("press " + LiveButtons(game, container).First(b => InteractionName(b) == name).GetPath());
 	}
 }
