@@ -110,6 +110,7 @@ namespace HHH.Tests
 
 			game.Run("rightclick " + member.GetNode("InteractionSpace").GetPath());
 			Assert.Equal(["Chat", "Move Up", "Move Right", "Offer Help"], game.Buttons(MenuButtons));
+			Assert.StartsWith(model.Aliases[0] + " " + model.ID + "\n", game.Node<Label>("UI/InteractionMenu/InfoBackground/Info").Text);
 			var start = Utils.PixelToTile(member.Position);
 			game.PressInteraction(MenuButtons, "Move Right");
 			game.Run("E");
