@@ -2,6 +2,7 @@
 // game's entry point, creates HHH.Program and runs frames of 1/60 s, reading one command a line
 // from stdin and printing the screen after each (see README).
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -66,19 +67,25 @@ namespace Play
 			switch (word)
 			{
 				case "hold":
-					Input.ActionPress(args[0]);
-					Frames(int.Parse(args[1]));
-					Input.ActionRelease(args[0]);
+					foreach (var held in args[..^1]) Input.ActionPress(held);
+					Frames(int.Parse(args[^1]));
+					foreach (var held in args[..^1]) Input.ActionRelease(held);
 					Frames(1);
 					break;
 				case "wait":
 					Frames(int.Parse(rest));
 					break;
-				case "press" or "rightclick" or "doubleclick" or "tree":
+				case "set":
+					if (Tree.Root.GetNodeOrNull(rest[..rest.LastIndexOf(' ')]) is not Godot.Range range) return $"No range at {rest}\n";
+					range.Value = double.Parse(args[^1], CultureInfo.InvariantCulture);
+					Frames(1);
+					break;
+				case "press" or "rightclick" or "doubleclick" or "hover" or "tree":
 					var node = Tree.Root.GetNodeOrNull(rest);
 					if (node == null) return $"No node at {rest}\n";
 					if (word == "tree") return string.Concat(node.GetChildren().Select(c => $"{c.Name} ({c.GetType().Name})\n"));
 					if (word == "press") node.EmitSignal("pressed");
+					else if (word == "hover" && node is Control control) Tree.Root.HoverControl(control);
 					else if (node is CollisionObject2D area) Click(area, word == "rightclick"
 						? new InputEventAction { Action = "rightClick", Pressed = false }
 						: new InputEventMouseButton { DoubleClick = true, Pressed = true });

@@ -209,7 +209,19 @@ namespace Godot
 		}
 	}
 
-	public class Viewport : Node { }
+	public class Viewport : Node
+	{
+		/// <summary>The control under the pointer.</summary>
+		internal Control MouseOver { get; private set; }
+
+		/// <summary>Stand-in only: the pointer moves onto this control, as a hover does.</summary>
+		public void HoverControl(Control control)
+		{
+			MouseOver?.EmitSignal("mouse_exited");
+			MouseOver = control;
+			control.EmitSignal("mouse_entered");
+		}
+	}
 
 	public class Window : Viewport { }
 
@@ -226,7 +238,7 @@ namespace Godot
 		public Material Material { get; set; }
 		public bool YSortEnabled { get; set; }
 
-		/// <summary>There is no pointer in the stand-in, so it rests at the origin.</summary>
+		/// <summary>The pointer has no position in the stand-in, so it rests at the origin.</summary>
 		public Vector2 GetGlobalMousePosition() => Vector2.Zero;
 
 		public bool IsVisibleInTree()
@@ -331,8 +343,7 @@ namespace Godot
 	{
 		public event Action Pressed { add => AddSignalHandler("pressed", value); remove => RemoveSignalHandler("pressed", value); }
 
-		/// <summary>There is no pointer in the stand-in, so nothing is hovered.</summary>
-		public bool IsHovered() => false;
+		public bool IsHovered() => GetTree()?.Root.MouseOver == this;
 	}
 
 	public class Button : BaseButton
