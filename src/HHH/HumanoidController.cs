@@ -182,12 +182,12 @@ public partial class HumanoidController : Node2D, ILocomotive, IInteractable<IEn
 		Position += (Velocity.Normalized() * WalkSpeed * 32 * (float)(delta)) * (IsRunning ? runningModifier : 1f);
 		if (worldGen != null) {
 			// The world height in pixels is chunks times 32 tiles times 32 pixels, so 4 chunks
-			// gives 4096.
-			Position = Position.Clamp(new Vector2(-int.MaxValue, 0), new Vector2(int.MaxValue, worldGen.SizeInChunks.Y * 32 * 32));
+			// gives 4096, and the position stays below it, on the last tile.
+			Position = Position.Clamp(new Vector2(-int.MaxValue, 0), new Vector2(int.MaxValue, worldGen.SizeInChunks.Y * 32 * 32 - 1));
 
 			if (worldGen.PreventCirumnavigation)
 			{
-				Position = Position.Clamp(new Vector2(0, -int.MaxValue), new Vector2(worldGen.SizeInChunks.X * 32 * 32, int.MaxValue));
+				Position = Position.Clamp(new Vector2(0, -int.MaxValue), new Vector2(worldGen.SizeInChunks.X * 32 * 32 - 1, int.MaxValue));
 			} else {
 				// Without the clamp, crossing either edge teleports to the opposite side, which
 				// makes the world wrap horizontally.

@@ -80,8 +80,8 @@ namespace HHH
                 }
                 var tilePos = minBounds * 32;
                 // Chunks are taken as 32 tiles wide. For chunks (1,2) and (3,3) this gives
-                // position (32,64) and size (95,63).
-                var tileSize = (maxBounds * 32 + new Vector2I(31, 31)) - tilePos;
+                // position (32,64) and size (96,64).
+                var tileSize = (maxBounds * 32 + new Vector2I(32, 32)) - tilePos;
                 return new Rect2I(tilePos, tileSize);
             }
             GD.PrintErr("Error: There are no active chunks yet.");

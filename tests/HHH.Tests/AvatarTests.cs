@@ -43,6 +43,12 @@ namespace HHH.Tests
 			subject.Position = new Vector2(10, 5000);
 			game.Run("hold left 30");
 			Assert.Equal(0, subject.Position.X);
+
+			// At the right and bottom edges the avatar stays on the world's last tile, in the loaded area.
+			subject.Position = new Vector2(64 * 1024 - 10, 64 * 1024 - 10);
+			game.Run("hold right down 30");
+			Assert.Equal(new Vector2(64 * 1024 - 1, 64 * 1024 - 1), subject.Position);
+			Assert.True(subject.IsInsideTree());
 		}
 
 		[Fact]

@@ -36,6 +36,8 @@ namespace HHH.Tests
 			Assert.Equal(new Vector2I(32, 16), worldGen.SizeInChunks);
 			Assert.NotEqual(6u, worldGen.Seed);
 			Assert.Equal((32, 16), (Map().GetWidth(), Map().GetHeight()));
+			var camera = game.Node<AvatarController>("World/Avatar");
+			Assert.Equal((32 * 1024, 16 * 1024), (camera.LimitRight, camera.LimitBottom));
 
 			sleepiness.CurrentValue = 30;
 			game.Run("press /root/Root/UI/DebugMenu/SkipNightButton");

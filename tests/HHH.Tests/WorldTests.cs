@@ -114,7 +114,7 @@ namespace HHH.Tests
 			Assert.Equal(9, ground.GetChildren().Count);
 
 			var bounds = worldGen.GetActiveChunkBounds();
-			Assert.Equal(new Rect2I(8 * 32, 4 * 32, 95, 95), bounds);
+			Assert.Equal(new Rect2I(8 * 32, 4 * 32, 96, 96), bounds);
 			var shadows = game.Node<ShadowsController>("World/Shadows");
 			Assert.Equal((Vector2)(bounds.GetCenter() * 32), shadows.Position);
 			Assert.Equal((Vector2)(bounds.Size * 32), shadows.Scale);
