@@ -55,9 +55,14 @@ public partial class HumanoidController : Node2D, ILocomotive, IInteractable<IEn
 		// A timed behavior ends when this timer fires, which pops it from the queue.
 		behaviorTimer.Timeout += EndLatestBehavior;
 		NameAsInteractable = Model?.Aliases[0] + " " + Model?.ID;
-		// The spawner assigns Model after construction, so Data, its interactions and its name follow it here.
+		// The spawner assigns Model after construction, so Data, its interactions and its name
+		// follow it here.
 		Data = Model;
-		if (Model != null) { Model.Interactions = GetInteractions().ToList(); Model.DisplayName = NameAsInteractable; }
+		if (Model != null)
+		{
+			Model.Interactions = GetInteractions().ToList();
+			Model.DisplayName = NameAsInteractable;
+		}
 	}
 
 	public override void _Process(double delta)
