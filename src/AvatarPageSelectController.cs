@@ -26,14 +26,13 @@ public partial class AvatarPageSelectController : HFlowContainer
 					var lastPosition = child.Position;
 					pos[i] = lastPosition;
 					// Positions from the previous sort are replayed and then tweened back to the
-					// new x. The first label always takes its new position. lastPositions is
-					// indexed by label order, so this assumes the label count has not grown since
-					// the last sort.
-					var newPosition = i > 0 ? lastPositions[i] : lastPosition;
+					// new position. The first label, and a label added since the last sort,
+					// take their new position at once.
+					var newPosition = i > 0 && i < lastPositions.Length ? lastPositions[i] : lastPosition;
 					child.Position = newPosition;
 					if(lastPosition != newPosition){
 						var tween = GetTree().CreateTween();
-						tween.TweenProperty(child, "position:x", lastPosition.X, 0.005f);
+						tween.TweenProperty(child, "position", lastPosition, 0.005f);
 					}
 				}
 				lastPositions = pos;

@@ -55,12 +55,12 @@ public partial class Food : Resource, IFood
 					GD.Print("nom");
 					Program.Inject<Avatar>()?.SatiateNeed("Hunger", 10f);
 					// Eating works whether the food is held or lying in the world. Held food
-					// leaves its inventory and loses its Container link before the world is told
-					// to remove it.
+					// leaves its inventory, and loses its Container link once none of its kind is
+					// left there, before the world is told to remove it.
 					if (Container != null)
 					{
 						Container.RemoveItem(this);
-						Container = null;
+						if (!Container.ItemQuantities.ContainsKey(this)) Container = null;
 					}
 					OnRemoveFromWorld?.Invoke();
 				}

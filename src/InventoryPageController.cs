@@ -25,8 +25,8 @@ public partial class InventoryPageController : Control, HHH.IAvatarMenuPage
         // ProcessItemSelection reads this flag every frame.
         this.MouseEntered += () => { tryToDeselectItem = true; };
         this.MouseExited += () => { tryToDeselectItem = false; };
-        // Slots are only created here, once. At least twenty are made whatever the item count, and
-        // SetItemsInSlots fills them on every OpenPage.
+        // At least twenty slots are made here. SetItemsInSlots adds more when the items outnumber
+        // them, and fills them on every OpenPage.
         if (avatar != null) CreateInventorySlotScenes(avatar.Inventory.ItemQuantities.Keys.Count);
     }
 
@@ -54,8 +54,14 @@ public partial class InventoryPageController : Control, HHH.IAvatarMenuPage
     private void ProcessItemSelection()
     {
         // The selection is cleared before the label is updated, so the prompt shows in the same
-        // frame as the click.
-        if(tryToDeselectItem && Input.IsActionJustPressed("leftClick")) 
+        // frame as the click. A click on an interaction button keeps it, so the button still runs.
+        if(tryToDeselectItem && Input.IsActionJustPressed("leftClick") && interactionButtonContainer?.GetChildren().OfType<BaseButton>().Any(b => b.IsHovered()) != true)
+        {
+            selectedItem = null;
+            ClearInteractionButtons();
+        }
+        // An item that has left the inventory loses the selection, so its buttons can't run again.
+        if (selectedItem != null && avatar?.Inventory.ItemQuantities.ContainsKey(selectedItem) == false)
         {
             selectedItem = null;
             ClearInteractionButtons();
@@ -95,12 +101,17 @@ public partial class InventoryPageController : Control, HHH.IAvatarMenuPage
     {
         if(avatar != null && avatar.Inventory != null)
         {
+            CreateInventorySlotScenes(avatar.Inventory.ItemQuantities.Keys.Count);
             var children = GetNode("InventorySlotsContainer").GetChildren();
 
             var itemsAndQuantities = avatar.Inventory.ItemQuantities;
-            // Slot i shows the i-th entry in the collection's enumeration order. The container
-            // needs at least as many slots as there are items, since children[i] is indexed
-            // directly.
+            // Slot i shows the i-th entry in the collection's enumeration order. The slots past
+            // the last item are emptied, so an item used up leaves no slot behind.
+            foreach (var emptySlot in children.Skip(itemsAndQuantities.Keys.Count).OfType<InventorySlotController>())
+            {
+                emptySlot.SetItem(null);
+                emptySlot.AmountOfItem = 0;
+            }
             for(var i = 0; i < itemsAndQuantities.Keys.Count; i++)
             {
                 var inventorySlot = children[i] as InventorySlotController;
@@ -135,13 +146,13 @@ public partial class InventoryPageController : Control, HHH.IAvatarMenuPage
     {
         var inventorySlotsContainer = GetNode("InventorySlotsContainer");
         var currentSlots = inventorySlotsContainer.GetChildren();
-        if (currentSlots.Count < minSlots) // if we have fewer than the minimum
+        if (currentSlots.Count < Math.Max(numberOfItems, minSlots)) // if we have fewer than the minimum, or than the items
         {
             if (inventorySlotTemplate != null)
             {
                 // GetChildren returned a snapshot, so its Count stays fixed while slots are added.
                 // For example, 3 existing slots means 17 new ones.
-                for (var i = 0; i < minSlots - currentSlots.Count; i++)
+                for (var i = 0; i < Math.Max(numberOfItems, minSlots) - currentSlots.Count; i++)
                 {
                     var inventorySlot = inventorySlotTemplate.Instantiate<InventorySlotController>();
                     inventorySlotsContainer.AddChild(inventorySlot);

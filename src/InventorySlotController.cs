@@ -53,13 +53,17 @@ public partial class InventorySlotController : Button
 
     public void SetItem(HHH.IItem item)
     {
+        // The slot keeps one handler, on the item it shows; before the slot is ready, _Ready
+        // attaches it. A null item empties the slot.
+        if (Item != null) Item.OnRemoveFromWorld -= ItemRemoved;
         Item = item;
-        // Each call subscribes another handler to the given item.
-        item.OnRemoveFromWorld += () =>
-        {
-            GD.Print("reduced item in inventory");
-            DecreaseByOne();
-        };
+        if (item != null && IsNodeReady()) item.OnRemoveFromWorld += ItemRemoved;
+    }
+
+    private void ItemRemoved()
+    {
+        GD.Print("reduced item in inventory");
+        DecreaseByOne();
     }
 
     public void DecreaseByOne()

@@ -67,11 +67,12 @@ public partial class Item : Resource, IItem
 			    Condition = Container != null,
 			    Function = () =>
 			    {
-				    // The inventory is cleared first, so the item is never both held and placed.
+				    // The inventory is cleared first, so the item is never both held and placed. It
+				    // keeps its Container while more of its kind are held.
 				    if (Container != null)
 				    {
 					    Container.RemoveItem(this);
-					    Container = null;
+					    if (!Container.ItemQuantities.ContainsKey(this)) Container = null;
 				    }
 
 				    // With no Avatar or no Subject, the item leaves the inventory but

@@ -68,6 +68,7 @@ public partial class AvatarController : Camera2D
             ProcessCameraPosition();
             if(Input.IsActionJustReleased("P"))
             {
+                debugItem.Container = avatar.Inventory;
                 avatar.Inventory.AddItem(debugItem);
             }
             if(Input.IsActionJustReleased("O"))

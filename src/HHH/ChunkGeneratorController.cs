@@ -41,12 +41,13 @@ namespace HHH
     }
 
     /// <summary>
-    /// Copies each chunk before unloading it, since UnrenderChunk removes entries from the set.
+    /// Walks a copy of the set and keeps each chunk to render again, since UnrenderChunk removes
+    /// entries from the set.
     /// </summary>
     public void RefreshLoadedChunks()
     {
       var contents = new List<Vector2I>();
-      foreach (var chunk in renderedChunks)
+      foreach (var chunk in renderedChunks.ToList())
       {
         contents.Add(chunk);
         UnrenderChunk(chunk);
@@ -88,7 +89,8 @@ namespace HHH
           }
         }
 
-        var chunksOutOfRange = renderedChunks.Where(x => !chunksRefreshed.Contains(x));
+        // A copy, since UnrenderChunk removes from the set.
+        var chunksOutOfRange = renderedChunks.Where(x => !chunksRefreshed.Contains(x)).ToList();
         foreach (var chunk in chunksOutOfRange)
         {
           UnrenderChunk(chunk);

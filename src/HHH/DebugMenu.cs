@@ -74,11 +74,13 @@ namespace HHH
 				debugStats.Text = "";
 				PrintDebugLine("Seed: " + worldGen.Seed);
 				PrintDebugLine("FPS: " + Engine.GetFramesPerSecond());
-				// The character's position, tile-spot, and chunk.
-				PrintDebugLine("Avatar Position: " + avatar.Subject.Position);
-				PrintDebugLine("Avatar Tile: " + Utils.PixelToTile(avatar.Subject.Position));
-				PrintDebugLine("Avatar Chunk: " + Utils.TileToChunk(Utils.PixelToTile(avatar.Subject.Position)));
-				PrintDebugLine("Mouse Tile: " + Utils.PixelToTile(avatar.Subject.GetGlobalMousePosition()));
+				// The character's position, tile-spot, and chunk, once the avatar has one.
+				if (avatar.Subject is not null) {
+					PrintDebugLine("Avatar Position: " + avatar.Subject.Position);
+					PrintDebugLine("Avatar Tile: " + Utils.PixelToTile(avatar.Subject.Position));
+					PrintDebugLine("Avatar Chunk: " + Utils.TileToChunk(Utils.PixelToTile(avatar.Subject.Position)));
+					PrintDebugLine("Mouse Tile: " + Utils.PixelToTile(avatar.Subject.GetGlobalMousePosition()));
+				}
 				// The time in the world.
 				PrintDebugLine("\nTime:");
 				PrintDebugLine("Game speed: " + Engine.TimeScale + "x");

@@ -195,10 +195,11 @@ public partial class HumanoidController : Node2D, ILocomotive, IInteractable<IEn
 				Position = Position.Clamp(new Vector2(0, -int.MaxValue), new Vector2(worldGen.SizeInChunks.X * 32 * 32 - 1, int.MaxValue));
 			} else {
 				// Without the clamp, crossing either edge teleports to the opposite side, which
-				// makes the world wrap horizontally.
+				// makes the world wrap horizontally. The left edge lands on the last pixel, which
+				// the right-edge test lets stay.
 				if (Position.X < 1)
 				{
-					Position = new Vector2(worldGen.SizeInChunks.X * 32 * 32, Position.Y);
+					Position = new Vector2(worldGen.SizeInChunks.X * 32 * 32 - 1, Position.Y);
 				}
 				else if (Position.X > ((worldGen.SizeInChunks.X * 32 * 32) - 1))
 				{
@@ -248,6 +249,9 @@ public partial class HumanoidController : Node2D, ILocomotive, IInteractable<IEn
 		var tempPath = pathCalculator?.GetPathBetweenTiles(Utils.PixelToTile(Position), tile);
 		if (tempPath != null)
 			path = tempPath;
+		// With no path to the tile, the humanoid stops rather than keep its last step.
+		if (path.Count == 0)
+			Velocity = Vector2.Zero;
 
 		// When an existing path was replaced, its first node (the current tile) is dropped.
 		if (popped == true && path.Count > 0)

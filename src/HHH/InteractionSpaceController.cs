@@ -53,9 +53,9 @@ namespace HHH
 				{
 					if (GetParent<IInteractable<IThing>>() is IInteractable<IThing> interactable)
 					{
-						// A double-click runs the first listed interaction; the list must not be
-						// empty here.
-						if (interactable.Data.Interactions.ToArray()[0] is Interaction firstInteraction)
+						// A double-click runs the first listed interaction, if there is one and its
+						// condition holds.
+						if (interactable.Data.Interactions.FirstOrDefault() is Interaction firstInteraction && firstInteraction.Condition)
 						{
 							if (firstInteraction.Function != null) firstInteraction.Function();
 						}

@@ -57,10 +57,11 @@ namespace HHH
 
     public void RemoveItem(IItem item)
     {
+      // Items are found by DisplayName, as AddItem merges them, so a merged duplicate passed in
+      // takes one from the first key's count.
+      item = ItemQuantities.Keys.FirstOrDefault(x => x.DisplayName == item.DisplayName) ?? item;
       GD.Print("remove " + item.DisplayName + " | quantity before: " + ItemQuantities.GetValueOrDefault(item).ToString());
 
-      // Lookup here is by the item key itself, not by name, so a merged duplicate passed in is not
-      // found and nothing is removed.
       if (ItemQuantities.Keys.Contains(item)) // item is already in inventory, so decrement quantity
       {
         ItemQuantities[item]--;

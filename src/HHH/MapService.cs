@@ -73,7 +73,7 @@ namespace HHH
 
         public bool IsPixelOnMap(int x, int y)
         {
-            if (x < 0 || y < 0 || x > Chunks?.GetWidth() || y > Chunks?.GetHeight()) return false;
+            if (x < 0 || y < 0 || x >= Chunks?.GetWidth() || y >= Chunks?.GetHeight()) return false;
             return true;
         }
 

@@ -51,7 +51,8 @@ namespace HHH
       int total = thingPositions.Length;
       int loadedCount = 0;
 
-      while (loadedCount < total)
+      // Loading stops once the chunk is unloaded and its container freed.
+      while (loadedCount < total && GodotObject.IsInstanceValid(chunkContainer))
       {
         for (int i = 0; i < BatchSize && loadedCount < total; i++)
         {

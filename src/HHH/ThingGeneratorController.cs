@@ -45,11 +45,13 @@ namespace HHH {
             this.thingQueue.Dequeue();
         }
         else if (nextChunk.Layer.IsBusyLoading == false) {
-          // A handler is added on every start, so a layer's OnLoadChunk keeps all earlier
-          // handlers.
-          nextChunk.Layer.OnLoadChunk += () => {
+          // The handler removes itself once it has run, so each start leaves none behind.
+          VoidEventHandler onLoaded = null;
+          onLoaded = () => {
             nextChunk.Completed = true;
+            nextChunk.Layer.OnLoadChunk -= onLoaded;
           };
+          nextChunk.Layer.OnLoadChunk += onLoaded;
           nextChunk.Layer.LoadLayerAtChunk(nextChunk.Parent, nextChunk.Chunk, this.GetTree());
         }
 
@@ -67,8 +69,8 @@ namespace HHH {
       foreach (var chunk in this.loadedChunks) loadedChunks.Add(chunk);
 
       foreach (var chunk in loadedChunks) {
-        // Chunks are already in loadedChunks, so each call hits the error branch and enqueues
-        // nothing.
+        // Each chunk is unloaded first, so LoadChunk builds it again for the new seed.
+        UnloadChunk(chunk);
         LoadChunk(chunk);
       }
     }
@@ -110,7 +112,7 @@ namespace HHH {
       if (this.loadedChunks.Contains(chunkCoord)) {
         // Matches children whose name contains the coordinate text, e.g. "(1, 2)" inside "Grass
         // (1, 2)".
-        foreach (Node2D child in this.GetChildren().Where(x => x.Name.ToString().Contains(chunkCoord.ToString()))) {
+        foreach (Node2D child in GetNode<Node2D>("../Things").GetChildren().Where(x => x.Name.ToString().Contains(chunkCoord.ToString()))) {
           if (child != null) {
             // The suffix keeps a freed node's name from matching the same coordinate again.
             child.Name = child.Name.ToString() + "removing";

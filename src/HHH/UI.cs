@@ -44,7 +44,8 @@ public class UI
 			if (menuStack.Count > 0)
 				menuStack.Peek().Close();
 			menuStack.Push(Menus[typeof(T)]);
-			menuStack.Peek().Open(null);
+			if (data != null) Payload = data;
+			menuStack.Peek().Open(data);
 		}
 	}
 

@@ -68,15 +68,12 @@ namespace HHH
         {
             if (ActiveChunks != null && ActiveChunks.Count > 0)
             {
-                // The corners are the chunks nearest to and farthest from the origin by squared
-                // length.
+                // The corners are the smallest and largest chunk coordinates on each axis.
                 Vector2I minBounds = ActiveChunks[0], maxBounds = ActiveChunks[0];
                 foreach (var currentChunk in ActiveChunks)
                 {
-                    if (currentChunk.LengthSquared() < minBounds.LengthSquared())
-                        minBounds = currentChunk;
-                    if (currentChunk.LengthSquared() > maxBounds.LengthSquared())
-                        maxBounds = currentChunk;
+                    minBounds = new Vector2I(Mathf.Min(minBounds.X, currentChunk.X), Mathf.Min(minBounds.Y, currentChunk.Y));
+                    maxBounds = new Vector2I(Mathf.Max(maxBounds.X, currentChunk.X), Mathf.Max(maxBounds.Y, currentChunk.Y));
                 }
                 var tilePos = minBounds * 32;
                 // Chunks are taken as 32 tiles wide. For chunks (1,2) and (3,3) this gives

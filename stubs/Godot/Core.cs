@@ -58,6 +58,8 @@ namespace Godot
 
 		public virtual void _Notification(int what) { }
 
+		public static bool IsInstanceValid(GodotObject instance) => instance != null && instance is not Node { Freed: true };
+
 		public void SetMeta(StringName name, Variant value) => meta[name] = value;
 		public Variant GetMeta(StringName name, Variant @default = default) =>
 			meta.TryGetValue(name, out var value) ? value : @default;

@@ -178,5 +178,7 @@ namespace Godot
 		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 		public static float Lerp(float from, float to, float weight) => from + (to - from) * weight;
 		public static int Sign(float s) => Math.Sign(s);
+		public static int Min(int a, int b) => Math.Min(a, b);
+		public static int Max(int a, int b) => Math.Max(a, b);
 	}
 }

@@ -16,6 +16,7 @@ namespace Godot
 		private Node parent;
 		private SceneTree tree;
 		private bool ready;
+		internal bool Freed { get; private set; }
 
 		public StringName Name { get => name; set => name = value; }
 
@@ -27,6 +28,7 @@ namespace Godot
 
 		public SceneTree GetTree() => tree;
 		public bool IsInsideTree() => tree != null;
+		public bool IsNodeReady() => ready;
 		public Node GetParent() => parent;
 		public T GetParent<T>() where T : class => (T)(object)parent;
 
@@ -140,7 +142,11 @@ namespace Godot
 
 		internal static void FreeQueued()
 		{
-			foreach (var node in queuedFrees.ToArray()) node.parent?.RemoveChild(node);
+			foreach (var node in queuedFrees.ToArray())
+			{
+				node.parent?.RemoveChild(node);
+				foreach (var freed in node.SelfAndDescendants()) freed.Freed = true;
+			}
 			queuedFrees.Clear();
 		}
 
@@ -214,12 +220,22 @@ namespace Godot
 		/// <summary>The control under the pointer.</summary>
 		internal Control MouseOver { get; private set; }
 
-		/// <summary>Stand-in only: the pointer moves onto this control, as a hover does.</summary>
+		/// <summary>Stand-in only: the pointer moves onto this control, as a hover does. It is over the
+		/// controls that hold this one too, so those it stays over get no signal.</summary>
 		public void HoverControl(Control control)
 		{
-			MouseOver?.EmitSignal("mouse_exited");
+			var before = Under(MouseOver);
+			var after = Under(control);
+			foreach (var left in before.Except(after)) left.EmitSignal("mouse_exited");
 			MouseOver = control;
-			control.EmitSignal("mouse_entered");
+			foreach (var entered in after.Except(before).Reverse()) entered.EmitSignal("mouse_entered");
+		}
+
+		private static List<Control> Under(Control control)
+		{
+			var controls = new List<Control>();
+			for (Node node = control; node is Control held; node = node.GetParent()) controls.Add(held);
+			return controls;
 		}
 	}
 

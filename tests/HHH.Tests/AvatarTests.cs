@@ -75,6 +75,11 @@ namespace HHH.Tests
 
 			game.Run("P");
 			Assert.Equal(1, inventory.ItemQuantities.Single(i => i.Key.DisplayName == "Debug Item").Value);
+			// Another item of the same name counts with it, and comes out of it.
+			var sameName = new global::Item { DisplayName = "Debug Item" };
+			inventory.AddItem(sameName);
+			inventory.RemoveItem(sameName);
+			Assert.Equal(1, inventory.ItemQuantities.Single().Value);
 			Assert.Equal("test thought", thoughts.GetChildren().Single().GetMeta("thought").As<Thought>().Name);
 
 			var output = new StringWriter();
@@ -104,7 +109,13 @@ namespace HHH.Tests
 			Assert.Equal(1, game.Node<ProgressBar>(Page + "/TotalEncumbrance").Value, 6);
 
 			game.Run("press " + FirstSlot);
-			Assert.Equal(["Pickup"], game.Buttons(PageButtons));
+			Assert.Equal(["Drop"], game.Buttons(PageButtons));
+
+			// A click on an interaction button, over the page, keeps the selection and the button.
+			game.Run("hover /root/Root/" + Page);
+			game.Run("hover " + game.Node<Node>(PageButtons).GetChildren().Single().GetPath());
+			game.Run("leftClick");
+			Assert.Equal(["Drop"], game.Buttons(PageButtons));
 
 			game.Run("E");
 			Assert.IsType<HUDMenu>(ui.GetMenu());

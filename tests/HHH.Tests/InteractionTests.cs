@@ -30,6 +30,18 @@ namespace HHH.Tests
 			Assert.IsType<HUDMenu>(ui.GetMenu());
 			Assert.Equal(1, Engine.TimeScale);
 
+			// A payload handed to OpenMenu is the one the menu shows.
+			var stone = new global::Item { DisplayName = "Stone" };
+			ui.OpenMenu<InteractionMenu>(new InteractionUIPayload { Interactee = stone, Interactions = stone.Interactions.ToArray() });
+			game.Frames(1);
+			Assert.Equal("Stone\n", game.Node<Label>("UI/InteractionMenu/InfoBackground/Info").Text);
+			game.Run("E");
+
+			// A double click runs nothing while the first interaction's condition fails.
+			food.Data.Interactions[0].Condition = false;
+			game.Run("doubleclick " + Click(food));
+			Assert.True(food.IsInsideTree());
+			food.Data.Interactions[0].Condition = true;
 			game.Run("doubleclick " + Click(food));
 			Assert.False(food.IsInsideTree());
 			Assert.Equal(1, Inject<Avatar>().Inventory.ItemQuantities[food.Data]);
@@ -55,18 +67,26 @@ namespace HHH.Tests
 			Assert.False(food.IsInsideTree());
 			Assert.IsType<HUDMenu>(Inject<UI>().GetMenu());
 
+			game.Run("P");
 			food = Food(game, "FoodThing2");
 			game.Run("rightclick " + Click(food));
 			game.PressInteraction(MenuButtons, "Pickup");
 			Assert.False(food.IsInsideTree());
 			Assert.Equal(1, avatar.Inventory.ItemQuantities[food.Data]);
 
+			// The food moves up to the first slot once the debug item is out, and leaves the second.
 			game.Run("E");
+			game.Run("E");
+			game.Run("O");
+			game.Run("E");
+			Assert.Equal("", game.Node<Label>(Page + "/InventorySlotsContainer/InventorySlot2/Quantity").Text);
 			game.Run("press " + FirstSlot);
 			Assert.Equal(["Eat"], game.Buttons(PageButtons));
+			hunger.CurrentValue = 60;
 			game.PressInteraction(PageButtons, "Eat");
 			Assert.Equal(70, hunger.CurrentValue);
 			Assert.Empty(avatar.Inventory.ItemQuantities);
+			Assert.Empty(game.Buttons(PageButtons));
 		}
 
 		[Fact]
@@ -77,15 +97,16 @@ namespace HHH.Tests
 			var things = game.Node<Node>("World/Things");
 
 			game.Run("P");
+			game.Run("P");
 			game.Run("E");
-			game.Run("press " + FirstSlot);
-			game.PressInteraction(PageButtons, "Pickup");
 			game.Run("press " + FirstSlot);
 			Assert.Equal(["Drop"], game.Buttons(PageButtons));
 			Assert.Equal(2, inventory.ItemQuantities.Single().Value);
 
 			game.PressInteraction(PageButtons, "Drop");
 			Assert.Equal(1, inventory.ItemQuantities.Single().Value);
+			game.Run("press " + FirstSlot);
+			Assert.Equal(["Drop"], game.Buttons(PageButtons));
 			var dropped = things.GetChildren().OfType<FoodController>().Single();
 			Assert.Equal(Subject.Position, dropped.GlobalPosition);
 		}
