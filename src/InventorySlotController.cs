@@ -54,7 +54,7 @@ public partial class InventorySlotController : Button
     public void SetItem(HHH.IItem item)
     {
         // The slot keeps one handler, on the item it shows; before the slot is ready, _Ready
-        // attaches it. A null item empties the slot.
+        // attaches its own handler instead. A null item empties the slot.
         if (Item != null) Item.OnRemoveFromWorld -= ItemRemoved;
         Item = item;
         if (item != null && IsNodeReady()) item.OnRemoveFromWorld += ItemRemoved;

@@ -72,8 +72,8 @@ namespace HHH
                 Vector2I minBounds = ActiveChunks[0], maxBounds = ActiveChunks[0];
                 foreach (var currentChunk in ActiveChunks)
                 {
-                    minBounds = new Vector2I(Mathf.Min(minBounds.X, currentChunk.X), Mathf.Min(minBounds.Y, currentChunk.Y));
-                    maxBounds = new Vector2I(Mathf.Max(maxBounds.X, currentChunk.X), Mathf.Max(maxBounds.Y, currentChunk.Y));
+                    minBounds = minBounds.Min(currentChunk);
+                    maxBounds = maxBounds.Max(currentChunk);
                 }
                 var tilePos = minBounds * 32;
                 // Chunks are taken as 32 tiles wide. For chunks (1,2) and (3,3) this gives

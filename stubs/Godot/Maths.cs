@@ -49,7 +49,8 @@ namespace Godot
 		public static Vector2I Up => new(0, -1);
 		public static Vector2I Right => new(1, 0);
 
-		public readonly int LengthSquared() => X * X + Y * Y;
+		public readonly Vector2I Min(Vector2I with) => new(Math.Min(X, with.X), Math.Min(Y, with.Y));
+		public readonly Vector2I Max(Vector2I with) => new(Math.Max(X, with.X), Math.Max(Y, with.Y));
 		public readonly Vector2I Clamp(Vector2I min, Vector2I max) =>
 			new(Math.Min(Math.Max(X, min.X), max.X), Math.Min(Math.Max(Y, min.Y), max.Y));
 
@@ -178,7 +179,5 @@ namespace Godot
 		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 		public static float Lerp(float from, float to, float weight) => from + (to - from) * weight;
 		public static int Sign(float s) => Math.Sign(s);
-		public static int Min(int a, int b) => Math.Min(a, b);
-		public static int Max(int a, int b) => Math.Max(a, b);
 	}
 }
