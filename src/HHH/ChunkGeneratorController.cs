@@ -46,10 +46,9 @@ namespace HHH
     /// </summary>
     public void RefreshLoadedChunks()
     {
-      var contents = new List<Vector2I>();
-      foreach (var chunk in renderedChunks.ToList())
+      var contents = renderedChunks.ToList();
+      foreach (var chunk in contents)
       {
-        contents.Add(chunk);
         UnrenderChunk(chunk);
       }
       foreach (var chunk in contents)

@@ -11,7 +11,6 @@ public partial class HumanoidController : Node2D, ILocomotive, IInteractable<IEn
 	public float WalkSpeed { get; set; } = 3f;
 	public bool IsRunning { get; set; } = false;
 
-	private IEntity data;
 	public IEntity Data { get; set; }
 	public HumanoidAnimator animator;
 
@@ -35,8 +34,6 @@ public partial class HumanoidController : Node2D, ILocomotive, IInteractable<IEn
 	public HumanoidController()
 	{
 		Model = new();
-		Data = Model;
-		data = Model;
 		worldGen = Program.Inject<WorldGenerator>();
 		pathCalculator = Program.Inject<PathingCalulator>();
 		avatar = Program.Inject<Avatar>();
@@ -213,26 +210,23 @@ public partial class HumanoidController : Node2D, ILocomotive, IInteractable<IEn
 	{
 		if (path.Count > 0)
 		{
-			if (path.Count > 0)
+			if (Utils.PixelToTile(Position) != path[0]) // if position isn't identical to the next node in path list
 			{
-				if (Utils.PixelToTile(Position) != path[0]) // if position isn't identical to the next node in path list
+				// This gives a tile offset such as (1, -1), which is normalized before use so
+				// diagonal steps keep the same speed.
+				Velocity = path[0] - Utils.PixelToTile(Position);
+			}
+			else // else, you've reached the endpoint
+			{
+				if (path.Count == 1 && Velocity != Vector2.Zero)
 				{
-					// This gives a tile offset such as (1, -1), which is normalized before use so
-					// diagonal steps keep the same speed.
-					Velocity = path[0] - Utils.PixelToTile(Position);
+					// arrived at destination
+					Velocity = Vector2.Zero;
 				}
-				else // else, you've reached the endpoint
-				{
-					if (path.Count == 1 && Velocity != Vector2.Zero)
-					{
-						// arrived at destination
-						Velocity = Vector2.Zero;
-					}
 
-					// The tile is removed after arriving, so the next frame steers toward the
-					// following node.
-					path.RemoveAt(0); // just remove current spot
-				}
+				// The tile is removed after arriving, so the next frame steers toward the
+				// following node.
+				path.RemoveAt(0); // just remove current spot
 			}
 		}
 	}

@@ -72,7 +72,7 @@ namespace HHH
 			{
 				if (_host.Services.GetService<T>() is T service)
 				{
-					return _host.Services.GetService<T>();
+					return service;
 				}
 				GD.PrintErr("Error: The service " + typeof(T).ToString() + " is not registered.");
 			}
