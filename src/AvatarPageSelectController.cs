@@ -16,7 +16,7 @@ public partial class AvatarPageSelectController : HFlowContainer
 	{
 		if (sortChildNotification == NotificationSortChildren)
 		{
-			List<Label> childrenLabels = GetChildren().ToList().OfType<Label>().ToList();
+			List<Label> childrenLabels = GetChildren().OfType<Label>().ToList();
 			if (childrenLabels != null && lastPositions.Length != 0)
 			{
 				Vector2[] pos = new Vector2[childrenLabels.Count];

@@ -70,13 +70,9 @@ public partial class InteractionMenu : Control, IMenu
 			// show live.
 			Label infoLabel = GetNode<Label>("InfoBackground/Info");
 			infoLabel.Text = subject.DisplayName + "\n";
-			if (subject is HumanoidController)
+			if (subject is HumanoidController controller)
 			{
-				HumanoidController? controller = subject as HumanoidController;
-				if (controller is not null)
-				{
-					infoLabel.Text += $"{controller.CurrentBehavior}";
-				}
+				infoLabel.Text += $"{controller.CurrentBehavior}";
 			}
 
 			// Without a hovered button the label falls back to the hint text instead of keeping

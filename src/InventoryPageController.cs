@@ -156,12 +156,9 @@ public partial class InventoryPageController : Control, HHH.IAvatarMenuPage
                 {
                     var inventorySlot = inventorySlotTemplate.Instantiate<InventorySlotController>();
                     inventorySlotsContainer.AddChild(inventorySlot);
-                    if (inventorySlot is Button button)
-                    {
-                        // The slot's Item is read when the button is pressed, so the button
-                        // follows whatever SetItemsInSlots put there later.
-                        button.Pressed += () => { SelectItem(inventorySlot.Item); };
-                    }
+                    // The slot's Item is read when the button is pressed, so the button
+                    // follows whatever SetItemsInSlots put there later.
+                    inventorySlot.Pressed += () => { SelectItem(inventorySlot.Item); };
                 }
             }
         }

@@ -32,7 +32,7 @@ public partial class ThoughtContainerController : Container
 	// Called when a thought gets removed.
 	// Find the UI box to match.
 	private void RemoveUIBox(Thought thought) {
-		List<Control> controls = GetChildren().ToList().OfType<Control>().ToList();
+		List<Control> controls = GetChildren().OfType<Control>().ToList();
 		// Each child is expected to carry "thought" metadata. Matching is by Name, so only the
 		// first box with that name is removed.
 		Control? found = controls.FirstOrDefault(c => c.GetMeta("thought").As<Thought>().Name == thought.Name);
@@ -65,11 +65,11 @@ public partial class ThoughtContainerController : Container
 	// The callback receives sortChildNotification flag and should be defined as void _Notification(int what) { ... }.
 	public override void _Notification(int sortChildNotification) {
 		if(sortChildNotification == NotificationSortChildren){
-			List<Control> childrenControls = GetChildren().ToList().OfType<Control>().ToList();
+			List<Control> childrenControls = GetChildren().OfType<Control>().ToList();
 			for(int i = 0; i < childrenControls.Count; i++) {
 				// The slot index follows child order, so removing a box shifts later boxes up a
 				// slot.
-				FitChildInRect(childrenControls[i], (Rect2)GetSlotRect(i));
+				FitChildInRect(childrenControls[i], GetSlotRect(i));
 			}
 		}
 	}

@@ -9,9 +9,9 @@ using System.Linq;
  */
 public partial class WorldGeneratorController : Node2D
 {
-    [Export] public uint Seed { get; set; } = default!;
+    [Export] public uint Seed { get; set; }
 
-    [Export] public int RenderDistance { get; set; } = default!;
+    [Export] public int RenderDistance { get; set; }
 
 	private WorldGenerator? worldGen;
 
@@ -42,7 +42,7 @@ public partial class WorldGeneratorController : Node2D
 		// Reseed the world if a different seed is set.
 		// Odd bug where ExportAttribute values are an "unknown"
 		if (Seed != 0 && Seed != worldGen?.Seed) {
-			worldGen?.ChangeWorld(worldGen.SizeInChunks, (uint)Seed);
+			worldGen?.ChangeWorld(worldGen.SizeInChunks, Seed);
 		}
 
 		chunkGenController = GetNode<ChunkGeneratorController>("Ground");

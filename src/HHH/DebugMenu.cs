@@ -89,9 +89,7 @@ namespace HHH
 				// Day is shown one-based; time.Day counts from zero.
 				PrintDebugLine("Day: " + (time.Day + 1));
 				PrintDebugLine("Year: " + time.Year);
-#pragma warning disable CS0612
 				PrintDebugLine("Day as percent " + (time.DayAsPercent() * 100).ToString("0.0") + "%");
-#pragma warning restore CS0612
 				PrintDebugLine("Time in AM/PM: " + time.TimeAmPm());
 				PrintDebugLine("Twilight level: " + sunlight.TwilightPhase);
 				// The character's current needs and inventory.
@@ -137,7 +135,7 @@ namespace HHH
 				tex.SetImage(image);
 
 				// Update the map.
-				mapObject.PivotOffset = new Vector2((float) tex.GetWidth(), (float) tex.GetHeight());
+				mapObject.PivotOffset = new Vector2(tex.GetWidth(), tex.GetHeight());
 				mapObject.Texture = tex;
 			}
 		}
@@ -153,7 +151,7 @@ namespace HHH
 				tex.SetImage(savedChunksImage);
 
 				// Update the map.
-				mapObject.PivotOffset = new Vector2((float) tex.GetWidth(), (float) tex.GetHeight());
+				mapObject.PivotOffset = new Vector2(tex.GetWidth(), tex.GetHeight());
 				mapObject.Texture = tex;
 			}
 		}

@@ -63,7 +63,7 @@ namespace HHH
             // At 18:00 this is 1080 of 1440 minutes, which gives 0.75.
             int gameMinutesPassed = Hour * GameMinutesPerGameHour + Minute;
             int gameMinutesInDay = 24 * GameMinutesPerGameHour; // Given as 1440; 
-            return (float)gameMinutesPassed / (float)gameMinutesInDay;
+            return (float)gameMinutesPassed / gameMinutesInDay;
         }
         public string TimeAmPm()
         {
