@@ -92,8 +92,8 @@ public partial class WorldGeneratorController : Node2D
 				var humanoid = humanTemplate?.Instantiate<HumanoidController>();
                 if(humanoid != null) {
                     humanoid.Model = model;
-				    // Converts the tile position to pixels, assuming 32 pixels per tile.
-				    humanoid.Position = Utils.GetRandomTileInChunk(chunk) * 32;
+				    // Converts the tile position to pixels.
+				    humanoid.Position = Utils.GetRandomTileInChunk(chunk) * Constants.TileSize;
                     GetNode("Things/Entities").AddChild(humanoid);
                 }
                 // May be set to null if the humanoid scene failed to load or instantiate.

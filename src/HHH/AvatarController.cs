@@ -114,14 +114,14 @@ public partial class AvatarController : Camera2D
             LimitTop = 0;
             // The world height in pixels is SizeInChunks.Y times 32 times 32, so 10 chunks give a
             // bottom of 10240.
-            LimitBottom = worldGen.SizeInChunks.Y*32*32;
+            LimitBottom = worldGen.SizeInChunks.Y*32*Constants.TileSize;
             // if set to, prevent circumnigation by directly setting camera left/right limits
             if (worldGen.PreventCirumnavigation)
             {
                 LimitLeft = 0;
                 // Left and right stay unset when circumnavigation is allowed, so the camera can
                 // scroll horizontally without bounds.
-                LimitRight = worldGen.SizeInChunks.X*32*32;
+                LimitRight = worldGen.SizeInChunks.X*32*Constants.TileSize;
                 
             }
         } 

@@ -76,7 +76,7 @@ namespace HHH
 			{
 				if (selection == selections[index])
 				{
-					selection.Modulate = new Color(1, 1, 1, 1);
+					selection.Modulate = Colors.White;
 				}
 				else
 				{

@@ -128,7 +128,7 @@ namespace HHH
 
 				// If on boundary, sets to edge of map.
 				if (worldGen is not null) image.SetPixelv(
-					chunkPos.Clamp(Vector2I.Zero, worldGen.SizeInChunks - Vector2I.One), new Color(1, 0, 0, 1)
+					chunkPos.Clamp(Vector2I.Zero, worldGen.SizeInChunks - Vector2I.One), Colors.Red
 				);
 
 				ImageTexture tex = new ImageTexture();

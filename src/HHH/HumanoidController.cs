@@ -181,24 +181,24 @@ public partial class HumanoidController : Node2D, ILocomotive, IInteractable<IEn
 	{
 		// Speed is in tiles per second at 32 pixels per tile, so 3 tiles per second at 60 fps
 		// moves 1.6 pixels per frame, or 3.6 while running.
-		Position += (Velocity.Normalized() * WalkSpeed * 32 * (float)(delta)) * (IsRunning ? runningModifier : 1f);
+		Position += (Velocity.Normalized() * WalkSpeed * Constants.TileSize * (float)delta) * (IsRunning ? runningModifier : 1f);
 		if (worldGen != null) {
 			// The world height in pixels is chunks times 32 tiles times 32 pixels, so 4 chunks
 			// gives 4096, and the position stays below it, on the last tile.
-			Position = Position.Clamp(new Vector2(-int.MaxValue, 0), new Vector2(int.MaxValue, worldGen.SizeInChunks.Y * 32 * 32 - 1));
+			Position = Position.Clamp(new Vector2(-int.MaxValue, 0), new Vector2(int.MaxValue, worldGen.SizeInChunks.Y * 32 * Constants.TileSize - 1));
 
 			if (worldGen.PreventCirumnavigation)
 			{
-				Position = Position.Clamp(new Vector2(0, -int.MaxValue), new Vector2(worldGen.SizeInChunks.X * 32 * 32 - 1, int.MaxValue));
+				Position = Position.Clamp(new Vector2(0, -int.MaxValue), new Vector2(worldGen.SizeInChunks.X * 32 * Constants.TileSize - 1, int.MaxValue));
 			} else {
 				// Without the clamp, crossing either edge teleports to the opposite side, which
 				// makes the world wrap horizontally. The left edge lands on the last pixel, which
 				// the right-edge test lets stay.
 				if (Position.X < 1)
 				{
-					Position = new Vector2(worldGen.SizeInChunks.X * 32 * 32 - 1, Position.Y);
+					Position = new Vector2(worldGen.SizeInChunks.X * 32 * Constants.TileSize - 1, Position.Y);
 				}
-				else if (Position.X > ((worldGen.SizeInChunks.X * 32 * 32) - 1))
+				else if (Position.X > ((worldGen.SizeInChunks.X * 32 * Constants.TileSize) - 1))
 				{
 					Position = new Vector2(1, Position.Y);
 				}

@@ -96,7 +96,7 @@ namespace HHH
             var n = noise.GetNoise2D(x, y);
             if (n < 0f)
             {
-                Chunks?.SetPixel(x, y, new Color(0.0f, 0.0f, 1.0f, 1.0f));
+                Chunks?.SetPixel(x, y, Colors.Blue);
             }
         }
 

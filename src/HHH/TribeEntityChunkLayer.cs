@@ -67,7 +67,7 @@ namespace HHH
 					{
 						// Tiles are 32 px; +16 centers the entity, e.g. tile (2,3) becomes
 						// (80,112).
-						EntitySpawnSpot spot = new EntitySpawnSpot(humanoid, localSpot * 32 + new Vector2I(16, 16));
+						EntitySpawnSpot spot = new EntitySpawnSpot(humanoid, localSpot * Constants.TileSize + new Vector2I(Constants.TileSize / 2, Constants.TileSize / 2));
 						spawnSpots.Add(spot);
 					}
 				}

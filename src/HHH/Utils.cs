@@ -39,7 +39,7 @@ namespace HHH
 		public static Vector2I PixelToTile(Vector2 position) {
 			// The casts truncate toward zero, so negative positions between -31 and -1 pixels fall
 			// in tile 0 along with 0 to 31.
-			return new Vector2I( (int) position.X / 32, (int) position.Y / 32 );
+			return new Vector2I( (int) position.X / Constants.TileSize, (int) position.Y / Constants.TileSize );
 		}
 
 		/// Converts a given tile position to a chunk position.

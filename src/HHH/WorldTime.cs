@@ -10,8 +10,8 @@ namespace HHH
         /// </summary>
         private static float SecondsPerGameMinuteByMinutesPerGameDay(float realMinutes)
         {
-            float realSecondsPerGameDay = realMinutes * 60f / 24f;
-            float res = realSecondsPerGameDay / 60f;
+            float realSecondsPerGameDay = realMinutes * 60f / GameHoursPerGameDay;
+            float res = realSecondsPerGameDay / GameMinutesPerGameHour;
             return res;
         }
         private float SecondsPerGameMinute = SecondsPerGameMinuteByMinutesPerGameDay(6);
@@ -62,7 +62,7 @@ namespace HHH
         {
             // At 18:00 this is 1080 of 1440 minutes, which gives 0.75.
             int gameMinutesPassed = Hour * GameMinutesPerGameHour + Minute;
-            int gameMinutesInDay = 24 * GameMinutesPerGameHour; // Given as 1440; 
+            int gameMinutesInDay = GameHoursPerGameDay * GameMinutesPerGameHour;
             return (float)gameMinutesPassed / gameMinutesInDay;
         }
         public string TimeAmPm()
