@@ -12,9 +12,9 @@ public partial class AvatarPageSelectController : HFlowContainer
 
 	Vector2[] lastPositions = new Vector2[0];
 
-	public override void _Notification(int sortChildNotification)
+	public override void _Notification(int what)
 	{
-		if (sortChildNotification == NotificationSortChildren)
+		if (what == NotificationSortChildren)
 		{
 			List<Label> childrenLabels = GetChildren().OfType<Label>().ToList();
 			if (childrenLabels != null && lastPositions.Length != 0)

@@ -62,9 +62,9 @@ public partial class ThoughtContainerController : Container
 	}
 
 	// Overwrite the default method to position the child Controls as desired. The node cannot be moved manually (see #10745).
-	// The callback receives sortChildNotification flag and should be defined as void _Notification(int what) { ... }.
-	public override void _Notification(int sortChildNotification) {
-		if(sortChildNotification == NotificationSortChildren){
+	// The callback receives the NotificationSortChildren flag and should be defined as void _Notification(int what) { ... }.
+	public override void _Notification(int what) {
+		if(what == NotificationSortChildren){
 			List<Control> childrenControls = GetChildren().OfType<Control>().ToList();
 			for(int i = 0; i < childrenControls.Count; i++) {
 				// The slot index follows child order, so removing a box shifts later boxes up a

@@ -7,10 +7,10 @@ public class HumanoidGenerator
 {
     public Humanoid GenerateRandomHumanoid()
     {
-        var people = new Humanoid();
-        people.Aliases = new string[] {GetRandomHumanoidName()};
+        var humanoid = new Humanoid();
+        humanoid.Aliases = new string[] {GetRandomHumanoidName()};
 
-        return  people;
+        return humanoid;
     }
 
     private string GetRandomHumanoidName()

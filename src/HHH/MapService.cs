@@ -31,16 +31,16 @@ namespace HHH
         public void GenerateMap()
         {
             Chunks = new();
-            var c = 1;
-            var n = 1;
+            var width = 1;
+            var height = 1;
             if (worldGen != null)
             {
-                c = worldGen.SizeInChunks.X;
-                n = worldGen.SizeInChunks.Y;
+                width = worldGen.SizeInChunks.X;
+                height = worldGen.SizeInChunks.Y;
             }
             // Rgb8 takes three bytes per cell, e.g. 4x3 chunks need 36 bytes. The zeroed buffer
             // reads as black, so every cell starts as Land.
-            Chunks.SetData(c, n, false, Image.Format.Rgb8, new byte[c * n * 3]);
+            Chunks.SetData(width, height, false, Image.Format.Rgb8, new byte[width * height * 3]);
             // Sea must be painted before the coast pass looks for it.
             Chunks.MapPass((x, y) => ContinentSeaPass(x, y));
             Chunks.MapPass((x, y) => CoastPass(x, y));

@@ -62,12 +62,12 @@ namespace HHH
 					{
 						continue;
 					}
-					Vector2I localSpot = Utils.GetRandomTileInChunk(chunkCoord);
+					Vector2I tile = Utils.GetRandomTileInChunk(chunkCoord);
 					if (group.Members[i] is Humanoid humanoid)
 					{
 						// Tiles are 32 px; +16 centers the entity, e.g. tile (2,3) becomes
 						// (80,112).
-						EntitySpawnSpot spot = new EntitySpawnSpot(humanoid, localSpot * Constants.TileSize + new Vector2I(Constants.TileSize / 2, Constants.TileSize / 2));
+						EntitySpawnSpot spot = new EntitySpawnSpot(humanoid, tile * Constants.TileSize + new Vector2I(Constants.TileSize / 2, Constants.TileSize / 2));
 						spawnSpots.Add(spot);
 					}
 				}

@@ -10,9 +10,8 @@ namespace HHH
         /// </summary>
         private static float SecondsPerGameMinuteByMinutesPerGameDay(float realMinutes)
         {
-            float realSecondsPerGameDay = realMinutes * 60f / GameHoursPerGameDay;
-            float res = realSecondsPerGameDay / GameMinutesPerGameHour;
-            return res;
+            float realSecondsPerGameHour = realMinutes * 60f / GameHoursPerGameDay;
+            return realSecondsPerGameHour / GameMinutesPerGameHour;
         }
         private float SecondsPerGameMinute = SecondsPerGameMinuteByMinutesPerGameDay(6);
         public const int GameMinutesPerGameHour = 60;
