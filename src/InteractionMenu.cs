@@ -133,10 +133,9 @@ public partial class InteractionMenu : Control, IMenu
 		// The payload is read from the UI service, not from the data argument, which goes unused.
 		if (ui?.Payload is not null)
 		{
-			InteractionUIPayload? _payload = ui?.Payload as InteractionUIPayload;
-			if (_payload is not null)
+			if (ui.Payload is InteractionUIPayload interactionPayload)
 			{
-				LoadInteractionMenu(_payload);
+				LoadInteractionMenu(interactionPayload);
 			}
 			else
 			{

@@ -37,7 +37,7 @@ namespace HHH
 
             Day = day + hour / GameHoursPerGameDay;
 
-            Year = year + (Day) / DaysPerYear;
+            Year = year + Day / DaysPerYear;
 
             Day %= DaysPerYear;
                         
